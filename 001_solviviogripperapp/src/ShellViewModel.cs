@@ -6,10 +6,9 @@ namespace solvivio.gripper.app
     using System.Windows;
     using System.Windows.Controls;
     using Microsoft.Practices.Prism.Events;
-    using Microsoft.Practices.Prism.Interactivity.InteractionRequest;
     using Microsoft.Practices.Prism.Regions;
     using Microsoft.Practices.Prism.ViewModel;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using Brirarel.CommonService.Events;
     using solvivio.gripper.module.grippers;
     using solvivio.gripper.module.service;

@@ -5,7 +5,7 @@ namespace solvivio.gripper.app
     using System.Windows.Forms;
     using System.Windows.Threading;
     using Microsoft.Practices.Prism.Events;
-    using Microsoft.Practices.ServiceLocation;
+    using CommonServiceLocator;
     using Brirarel.CommonService.Events;
     using solvivio.gripper.app.Properties;
     using solvivio.gripper.controllers;

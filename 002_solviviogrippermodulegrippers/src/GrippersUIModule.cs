@@ -5,7 +5,7 @@ using solvivio.gripper.module.grippers.Views;
 using System.ComponentModel.Composition;
 using Microsoft.Practices.Prism.Modularity;
 using solvivio.gripper.controllers;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 
 namespace solvivio.gripper.module.grippers
 {

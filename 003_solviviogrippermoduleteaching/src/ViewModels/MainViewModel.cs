@@ -3,7 +3,7 @@ using Microsoft.Practices.Prism.Events;
 using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using solvivio.gripper.controllers;
 using solvivio.gripper.infrastructure.Event;
 using solvivio.gripper.module.teaching.Views;

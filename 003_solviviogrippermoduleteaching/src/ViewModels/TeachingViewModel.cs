@@ -1,6 +1,6 @@
 using Microsoft.Practices.Prism.Commands;
 using Microsoft.Practices.Prism.ViewModel;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using solvivio.gripper.controllers;
 using System.ComponentModel.Composition;
 using System.Threading.Tasks;

@@ -2,6 +2,7 @@ using solvivio.gripper.module.teaching.ViewModels;
 using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace solvivio.gripper.module.teaching.Views
 {
@@ -30,6 +31,35 @@ namespace solvivio.gripper.module.teaching.Views
         public TeachingViewModel ViewModel
         {
             set { this.DataContext = value; }
+        }
+
+        /// <summary>
+        /// The position buttons jog the gripper while they are held: pressing runs the MouseDown
+        /// command, releasing the MouseUp command.
+        /// </summary>
+        TeachingViewModel Model
+        {
+            get { return (TeachingViewModel)this.DataContext; }
+        }
+
+        void OnPositionPlusDown(object sender, MouseButtonEventArgs e)
+        {
+            Model.MouseDownPositionPlus.Execute(null);
+        }
+
+        void OnPositionPlusUp(object sender, MouseButtonEventArgs e)
+        {
+            Model.MouseUpPositionPlus.Execute(null);
+        }
+
+        void OnPositionMinusDown(object sender, MouseButtonEventArgs e)
+        {
+            Model.MouseDownPositionMinus.Execute(null);
+        }
+
+        void OnPositionMinusUp(object sender, MouseButtonEventArgs e)
+        {
+            Model.MouseUpPositionMinus.Execute(null);
         }
     }
 }

@@ -1,0 +1,21 @@
+using solvivio.gripper.module.teaching.ViewModels;
+using System.ComponentModel.Composition;
+using System.Windows.Controls;
+
+namespace solvivio.gripper.module.teaching.Views
+{
+    [Export]
+    public partial class MainView : UserControl
+    {
+        public MainView()
+        {
+            InitializeComponent();
+        }
+
+        [Import]
+        public MainViewModel ViewModel
+        {
+            set { this.DataContext = value; }
+        }
+    }
+}
