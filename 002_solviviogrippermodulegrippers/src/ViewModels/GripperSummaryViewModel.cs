@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.ViewModel;
-using Brirarel.CommonService.ViewModels;
 using System;
 using Microsoft.Practices.Prism.Commands;
 using System.Windows;
@@ -8,7 +7,7 @@ using Microsoft.Practices.Prism.Events;
 using System.Windows.Documents;
 using System.ComponentModel.Composition;
 using solvivio.gripper.controllers;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using System.Threading.Tasks;
 
 namespace solvivio.gripper.module.grippers.ViewModels

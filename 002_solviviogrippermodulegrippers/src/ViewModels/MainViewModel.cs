@@ -1,5 +1,4 @@
 using Microsoft.Practices.Prism.ViewModel;
-using Brirarel.CommonService.ViewModels;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +10,7 @@ using System.Windows.Documents;
 using System.ComponentModel.Composition;
 using solvivio.gripper.controllers;
 using System.IO.Ports;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Microsoft.Practices.Prism.Regions;
 using solvivio.gripper.infrastructure.Event;
 using solvivio.gripper.infrastructure.Region;
