@@ -27,6 +27,7 @@ namespace solvivio.gripper.module.grippers.ViewModels
             {
                 _GripperId = value;
                 RaisePropertyChanged(() => GripperId);
+                UpdateStatus();
             }
         }
         private bool _IsActivated = false;
@@ -67,15 +68,11 @@ namespace solvivio.gripper.module.grippers.ViewModels
             ClickActivate = new DelegateCommand<object>(OnClickActivate);
 			ClickEmergencyOpen = new DelegateCommand<object>(OnClickEmergencyOpen);
 			ClickEmergencyClose = new DelegateCommand<object>(OnClickEmergencyClose);
-            // The constructor already queries the controller, so a ServiceLocator that is not yet
-            // set up, or a controller that cannot answer, makes view creation fail.
-            UpdateStatus();
         }
         public void UpdateStatus()
         {
-            // Status is always read from node 9, whatever GripperId holds, so IsActivated does not
-            // follow the panel's own gripper id.
-            var status = Controller.GetStatus(9);
+            // Status is read from the panel's own gripper, once its id is set.
+            var status = Controller.GetStatus((byte)GripperId);
             IsActivated = status.IsGripperActivated;
         }
         /// <summary>

@@ -142,15 +142,13 @@ namespace solvivio.gripper.module.grippers.ViewModels
             AvailableComPorts = new ObservableCollection<string>(Controller.GetPortNames());
             SelectedComPort = Controller.ComPort;
             IsInitialized = Controller.IsInitialized;
-            // The mapping is inverted: a Local owner sets IsLocalMode to false, and any other
-            // owner sets it to true.
             if (Controller.ControlOwner == SolvivioGripperController._ControlOwner.Local)
             {
-                IsLocalMode = false;
+                IsLocalMode = true;
             }
             else
             {
-                IsLocalMode = true;
+                IsLocalMode = false;
             }
             try
             {
