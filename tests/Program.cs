@@ -23,7 +23,7 @@ namespace solvivio.gripper.tests
     /// </summary>
     static class Program
     {
-        static readonly Lazy<CompositionContainer> container = new Lazy<CompositionContainer>(() =>
+        static readonly Lazy<IServiceLocator> locator = new Lazy<IServiceLocator>(() =>
         {
             var types = new[]
             {
@@ -32,13 +32,12 @@ namespace solvivio.gripper.tests
                 typeof(module.grippers.GrippersUIModule), typeof(module.teaching.TeachingUIModule),
                 typeof(module.toolbar.ToolbarUIModule)
             }.SelectMany(x => LoadableTypes(x.Assembly)).Where(IsPart);
-            var joined = new CompositionContainer(new TypeCatalog(types), true);
-            var locator = new MefServiceLocatorAdapter(joined);
-            ServiceLocator.SetLocatorProvider(() => locator);
+            var adapter = new MefServiceLocatorAdapter(new CompositionContainer(new TypeCatalog(types), true));
+            ServiceLocator.SetLocatorProvider(() => adapter);
             // The tests have no UI thread: the event aggregator is made where no SynchronizationContext
             // is current, so UIThread handlers run as the event is published.
-            Task.Run(() => locator.GetInstance<IEventAggregator>()).Wait();
-            return joined;
+            Task.Run(() => adapter.GetInstance<IEventAggregator>()).Wait();
+            return adapter;
         });
 
         static IEnumerable<Type> LoadableTypes(Assembly assembly)
@@ -70,7 +69,7 @@ namespace solvivio.gripper.tests
 
         public static T Get<T>()
         {
-            return container.Value == null ? default(T) : ServiceLocator.Current.GetInstance<T>();
+            return locator.Value.GetInstance<T>();
         }
 
         /// <summary>The serial port of the stand-in gripper line (stubs/gripper/run).</summary>
