@@ -22,8 +22,6 @@ namespace solvivio.gripper.tests
             teaching.MouseDownPositionMinus.Execute(null);
             ControllerTests.WaitFor(controller, 12, x => x.Position == 0);
             teaching.MouseUpPositionMinus.Execute(null);
-            // Press and release each send from a task of their own: the next press waits for the release.
-            Thread.Sleep(200);
 
             teaching.Speed = 0;
             teaching.MouseDownPositionPlus.Execute(null);
@@ -35,6 +33,17 @@ namespace solvivio.gripper.tests
             Thread.Sleep(300);
             Assert.Equal(released, controller.GetStatus(12).Position);
             Assert.InRange(released, 1, 179);
+
+            // A quick press and release: the stop still follows the move.
+            for (int i = 0; i < 5; i++)
+            {
+                teaching.MouseDownPositionPlus.Execute(null);
+                teaching.MouseUpPositionPlus.Execute(null);
+                Thread.Sleep(200);
+                released = controller.GetStatus(12).Position;
+                Thread.Sleep(300);
+                Assert.Equal(released, controller.GetStatus(12).Position);
+            }
         }
 
         [Fact]

@@ -161,7 +161,7 @@ namespace solvivio.gripper.module.teaching.ViewModels
                 // runs on a separate task so the UI thread does not block.
                 Controller.Move(0, (byte)this.Speed, (byte)this.Force, (byte)GripperId);
             });
-            t.Start();
+            t.Start(jogScheduler);
         }
         public void OnMouseUpPositionMinus(object obj)
         {
@@ -171,7 +171,7 @@ namespace solvivio.gripper.module.teaching.ViewModels
                 // held.
                 Controller.Stop((byte)GripperId);
             });
-            t.Start();
+            t.Start(jogScheduler);
         }
         public void OnMouseDownPositionPlus(object obj)
         {
@@ -180,17 +180,17 @@ namespace solvivio.gripper.module.teaching.ViewModels
                 // Holding plus moves toward target 255, the top of the range.
                 Controller.Move(255, (byte)this.Speed, (byte)this.Force, (byte)GripperId);
             });
-            t.Start();
+            t.Start(jogScheduler);
         }
         public void OnMouseUpPositionPlus(object obj)
         {
             Task t = new Task(() =>
             {
-                // The stop also runs on its own task, so it is not ordered against a still-running
+                // The stop runs on the same one-at-a-time scheduler, so it follows a still-running
                 // Move call.
                 Controller.Stop((byte)GripperId);
             });
-            t.Start();
+            t.Start(jogScheduler);
         }
 
         public void OnClickSpeedMax(object obj)
@@ -236,6 +236,10 @@ namespace solvivio.gripper.module.teaching.ViewModels
         /* Command Handlers */
 
         static readonly object padlock = new object();
+        /// <summary>
+        /// Runs the jog's Move and Stop calls one at a time, in the order the buttons sent them.
+        /// </summary>
+        readonly TaskScheduler jogScheduler = new ConcurrentExclusiveSchedulerPair().ExclusiveScheduler;
 
     }
 }
