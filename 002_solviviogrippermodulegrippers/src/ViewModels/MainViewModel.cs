@@ -162,15 +162,17 @@ namespace solvivio.gripper.module.grippers.ViewModels
 			// Old panels are cleared first so none stay behind during the scan, even when the scan
 			// then fails.
 			RemoteAllGrippers();
-			// Scan errors are swallowed, so a failed scan leaves the panel region empty and shows
-			// no message.
+			// A failed scan, such as one on a port that is not open, is shown in a message box.
 			BusyWait.Run(()=>{
 					BusyWait.SetMessage("Scanning grippers ...");
 					try{
 					Controller.ScanNodes();
 					UpdateGrippers();
 					}
-					catch(Exception){}
+					catch(Exception exp)
+					{
+					System.Windows.MessageBox.Show(exp.Message);
+					}
 					});
 		}
         public void OnSelectedComportChanged(object obj)
@@ -246,8 +248,7 @@ namespace solvivio.gripper.module.grippers.ViewModels
             // Runs on the calling thread; the view rebuild below is queued to the UI dispatcher
             // because it touches regions and creates views.
             IsInitialized = Controller.IsInitialized;
-            // Any failure while rebuilding stops the loop silently, which can leave only some
-            // panels added.
+            // A gripper whose panel cannot be made is passed over; the others still get theirs.
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                         try
                         {
@@ -257,11 +258,15 @@ namespace solvivio.gripper.module.grippers.ViewModels
                         Grippers = Controller.Grippers;
                         foreach(var gripper in Grippers)
                         {
+                        try
+                        {
                         // Each lookup is expected to give a fresh view and view model, and its id
                         // is set right after construction.
                         Views.GripperSummaryView view = ServiceLocator.Current.GetInstance<Views.GripperSummaryView>();
                         (view.DataContext as ViewModels.GripperSummaryViewModel).GripperId = gripper;
                         regionManager.AddToRegion(RegionNames.GripperSummaryRegion, view);
+                        }
+                        catch(Exception){}
                         }
                         }
                         catch(Exception){}
