@@ -161,7 +161,7 @@ namespace solvivio.gripper.module.grippers.ViewModels
 		{
 			// Old panels are cleared first so none stay behind during the scan, even when the scan
 			// then fails.
-			RemoteAllGrippers();
+			RemoveAllGrippers();
 			// A failed scan, such as one on a port that is not open, is shown in a message box.
 			BusyWait.Run(()=>{
 					BusyWait.SetMessage("Scanning grippers ...");
@@ -225,7 +225,7 @@ namespace solvivio.gripper.module.grippers.ViewModels
         /// <summary>
         /// Every error is swallowed, so a partial removal goes unreported.
         /// </summary>
-        private void RemoteAllGrippers()
+        private void RemoveAllGrippers()
         {
             try
             {
@@ -252,7 +252,7 @@ namespace solvivio.gripper.module.grippers.ViewModels
             Application.Current.Dispatcher.BeginInvoke(new Action(() => {
                         try
                         {
-                        RemoteAllGrippers();
+                        RemoveAllGrippers();
                         // Takes the controller's collection itself, so later changes to it also
                         // show up in Grippers.
                         Grippers = Controller.Grippers;
