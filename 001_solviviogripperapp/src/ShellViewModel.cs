@@ -52,14 +52,12 @@ namespace solvivio.gripper.app
             // and never rethrown.
             regionManager.RequestNavigate(obj.RegionName, obj.ViewName, (nr) =>
             {
-                var nrError = nr.Error;
-                if (nrError != null)
+                if (nr.Error != null)
                 {
-                    Console.WriteLine("=============== SubscribeNavigationEvent Error: " + nrError);
+                    Console.WriteLine("=============== SubscribeNavigationEvent Error: " + nr.Error);
                 }
 
-                bool? nrResult = nr.Result;
-                Console.WriteLine("=============== SubscribeNavigationEvent Result: " + nrResult);                
+                Console.WriteLine("=============== SubscribeNavigationEvent Result: " + nr.Result);                
             });
         }
         public void OnImportsSatisfied()

@@ -206,7 +206,6 @@ namespace solvivio.gripper.app
         }
         private void Shell_IsVisibleChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            bool visible = (bool)(e.NewValue);
         }
         /// <summary>
         /// Only runs if the window really closes, which Shell_Closing normally cancels; errors

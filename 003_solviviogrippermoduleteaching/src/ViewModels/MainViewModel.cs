@@ -183,8 +183,6 @@ namespace solvivio.gripper.module.teaching.ViewModels
         public void OnNavigatedFrom(NavigationContext navigationContext)
         {
             IsActiveView = false;
-            var view = ServiceLocator.Current.GetInstance<TeachingView>();
-            var vm = view.DataContext;
             ActiveTeachingVM = null;
 
             this.StopMonitoring();
