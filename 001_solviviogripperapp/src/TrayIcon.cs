@@ -14,6 +14,7 @@ namespace solvivio.gripper.app
     using solvivio.gripper.module.teaching;
     using solvivio.gripper.module.toolbar;
     using solvivio.gripper.infrastructure.Event;
+    using solvivio.gripper.infrastructure.Region;
 
     /// <summary>
     /// Owns the notification area icon and its menu, and shows or hides the shell for each screen.
@@ -25,7 +26,7 @@ namespace solvivio.gripper.app
         private NotifyIcon NotificationIconObject;
         private Window MainWindowHandle;
         private System.Windows.Forms.ContextMenuStrip ContextMenu;
-        public TrayIcon(Window obj)
+        public TrayIcon(Window window)
         {
             // The fields are always null at this point, so both services are always fetched from
             // the ServiceLocator.
@@ -37,7 +38,7 @@ namespace solvivio.gripper.app
             {
                 controller = ServiceLocator.Current.GetInstance<SolvivioGripperController>();
             }
-            MainWindowHandle = obj;
+            MainWindowHandle = window;
             MainWindowHandle.Closed += this.Shell_Closed;
             MainWindowHandle.IsVisibleChanged += Shell_IsVisibleChanged;
             MainWindowHandle.Hide();        
@@ -114,7 +115,7 @@ namespace solvivio.gripper.app
             {
                 controller.ControlOwner = SolvivioGripperController._ControlOwner.None;
             }
-            NavigationEventParameter param = new NavigationEventParameter(typeof(ServiceUIModule), "MainRegion", typeof(solvivio.gripper.module.service.Views.MainView), "");
+            NavigationEventParameter param = new NavigationEventParameter(typeof(ServiceUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.service.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
             MainWindowHandle.Topmost = false;
         }
@@ -128,7 +129,7 @@ namespace solvivio.gripper.app
             {
                 controller.ControlOwner = SolvivioGripperController._ControlOwner.None;
             }
-            NavigationEventParameter param = new NavigationEventParameter(typeof(GrippersUIModule), "MainRegion", typeof(solvivio.gripper.module.grippers.Views.MainView), "");
+            NavigationEventParameter param = new NavigationEventParameter(typeof(GrippersUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.grippers.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
             // Borderless, always-on-top window; the same pattern is used by the teaching and
             // toolbar screens.
@@ -146,7 +147,7 @@ namespace solvivio.gripper.app
             {
                 controller.ControlOwner = SolvivioGripperController._ControlOwner.None;
             }
-            NavigationEventParameter param = new NavigationEventParameter(typeof(TeachingUIModule), "MainRegion", typeof(solvivio.gripper.module.teaching.Views.MainView), "");
+            NavigationEventParameter param = new NavigationEventParameter(typeof(TeachingUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.teaching.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
             MainWindowHandle.WindowStyle = WindowStyle.None;
             MainWindowHandle.Topmost = true;
@@ -162,7 +163,7 @@ namespace solvivio.gripper.app
             {
                 controller.ControlOwner = SolvivioGripperController._ControlOwner.None;
             }
-            NavigationEventParameter param = new NavigationEventParameter(typeof(ToolbarUIModule), "MainRegion", typeof(solvivio.gripper.module.toolbar.Views.MainView), "");
+            NavigationEventParameter param = new NavigationEventParameter(typeof(ToolbarUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.toolbar.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
             MainWindowHandle.WindowStyle = WindowStyle.None;
             MainWindowHandle.Topmost = true;
