@@ -17,8 +17,8 @@ namespace solvivio.gripper.app
         protected override void OnStartup(StartupEventArgs e)
         {
             // check if there is another copies progress.
-            var current = System.Windows.Forms.Application.ProductName;
-            var processes = Process.GetProcessesByName(current);
+            var productName = System.Windows.Forms.Application.ProductName;
+            var processes = Process.GetProcessesByName(productName);
 
             foreach (var process in processes)
             {
