@@ -24,7 +24,7 @@ namespace solvivio.gripper.app
         SolvivioGripperController controller;
         private IEventAggregator eventAggregator;
         private NotifyIcon NotificationIconObject;
-        private Window MainWindowHandle;
+        private Window MainWindow;
         private System.Windows.Forms.ContextMenuStrip ContextMenu;
         public TrayIcon(Window window)
         {
@@ -38,10 +38,10 @@ namespace solvivio.gripper.app
             {
                 controller = ServiceLocator.Current.GetInstance<SolvivioGripperController>();
             }
-            MainWindowHandle = window;
-            MainWindowHandle.Closed += this.Shell_Closed;
-            MainWindowHandle.IsVisibleChanged += Shell_IsVisibleChanged;
-            MainWindowHandle.Hide();        
+            MainWindow = window;
+            MainWindow.Closed += this.Shell_Closed;
+            MainWindow.IsVisibleChanged += Shell_IsVisibleChanged;
+            MainWindow.Hide();        
             InitTray();
             // Lets other parts of the app switch screens by publishing a menu name; these calls
             // pass a null sender.
@@ -68,7 +68,7 @@ namespace solvivio.gripper.app
                 // "hide" hides the window, then switches to the service screen, which leaves it
                 // hidden.
                 case "hide":
-                    MainWindowHandle.Hide();
+                    MainWindow.Hide();
                     OnContextMenuServiceClick(null, null);
                     break;
                 default:
@@ -117,7 +117,7 @@ namespace solvivio.gripper.app
             }
             NavigationEventParameter param = new NavigationEventParameter(typeof(ServiceUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.service.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
-            MainWindowHandle.Topmost = false;
+            MainWindow.Topmost = false;
         }
         private void OnContextMenuGrippersClick(object sender, EventArgs e)
         {
@@ -133,9 +133,9 @@ namespace solvivio.gripper.app
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
             // Borderless, always-on-top window; the same pattern is used by the teaching and
             // toolbar screens.
-            MainWindowHandle.WindowStyle = WindowStyle.None;
-            MainWindowHandle.Topmost = true;
-            MainWindowHandle.Show();
+            MainWindow.WindowStyle = WindowStyle.None;
+            MainWindow.Topmost = true;
+            MainWindow.Show();
         }
         private void OnContextMenuTeachingClick(object sender, EventArgs e)
         {
@@ -149,9 +149,9 @@ namespace solvivio.gripper.app
             }
             NavigationEventParameter param = new NavigationEventParameter(typeof(TeachingUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.teaching.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
-            MainWindowHandle.WindowStyle = WindowStyle.None;
-            MainWindowHandle.Topmost = true;
-            MainWindowHandle.Show();
+            MainWindow.WindowStyle = WindowStyle.None;
+            MainWindow.Topmost = true;
+            MainWindow.Show();
         }
         private void OnContextMenuToolbarClick(object sender, EventArgs e)
         {
@@ -165,9 +165,9 @@ namespace solvivio.gripper.app
             }
             NavigationEventParameter param = new NavigationEventParameter(typeof(ToolbarUIModule), RegionNames.MainRegion, typeof(solvivio.gripper.module.toolbar.Views.MainView), "");
             eventAggregator.GetEvent<NavigationEvent>().Publish(param);
-            MainWindowHandle.WindowStyle = WindowStyle.None;
-            MainWindowHandle.Topmost = true;
-            MainWindowHandle.Show();
+            MainWindow.WindowStyle = WindowStyle.None;
+            MainWindow.Topmost = true;
+            MainWindow.Show();
         }
         private void OnContextMenuCloseClick(object sender, EventArgs e)
         {
@@ -190,11 +190,11 @@ namespace solvivio.gripper.app
         /// </summary>
         private void OnTrayIconDoubleClick(object sender, EventArgs e)
         {
-            MainWindowHandle.WindowStyle = WindowStyle.SingleBorderWindow;
-            MainWindowHandle.WindowState = WindowState.Normal;
-            MainWindowHandle.Visibility = Visibility.Visible;
-            MainWindowHandle.Show();
-            MainWindowHandle.Activate();
+            MainWindow.WindowStyle = WindowStyle.SingleBorderWindow;
+            MainWindow.WindowState = WindowState.Normal;
+            MainWindow.Visibility = Visibility.Visible;
+            MainWindow.Show();
+            MainWindow.Activate();
         }
         /// <summary>
         /// Hiding the icon before Dispose removes it from the notification area at once.
